@@ -1,5 +1,6 @@
 using Microsoft.Extensions.DependencyInjection;
 using System.Data.Entity;
+using System.Data.Entity.Infrastructure;
 using System.Data.Entity.SqlServerCompact;
 using System.IO;
 using System.Reflection;
@@ -66,6 +67,7 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.DAL
 		{
 			// Maps the SQL CE 4.0 invariant name to the provider the connection string needs.
 			SetProviderServices("System.Data.SqlServerCe.4.0", SqlCeProviderServices.Instance);
+			SetDefaultConnectionFactory(new SqlCeConnectionFactory("System.Data.SqlServerCe.4.0"));
 		}
 	}
 }

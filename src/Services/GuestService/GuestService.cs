@@ -12,8 +12,6 @@ using Resto.Front.Api.Data.Security;
 using Resto.Front.Api.Extensions;
 using Resto.Front.Api.OperationContexts;
 using Resto.Front.Api.ServiceTimeManagerPlugin.Extensions;
-using Resto.Front.Api.ServiceTimeManagerPlugin.Models;
-using Resto.Front.Api.ServiceTimeManagerPlugin.Models.Configuration;
 using Resto.Front.Api.ServiceTimeManagerPlugin.Resources;
 using Resto.Front.Api.ServiceTimeManagerPlugin.Services.ExternalOperations.DTO;
 using Resto.Front.Api.ServiceTimeManagerPlugin.Services.ExternalOperations.ExternalOperationRequestor;

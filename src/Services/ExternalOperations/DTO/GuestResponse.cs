@@ -1,0 +1,6 @@
+namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services.ExternalOperations.DTO
+{
+    internal class GuestResponse : BaseOperationData
+    {
+    }
+}
