@@ -64,7 +64,8 @@ namespace ServiceTimeManagerPlugin.Tests
 
                 var guests = service.GetCurrentOrderData().Order.Guests;
                 Assert.Equal(new[] { "Ann", "Bob" }, guests.Select(g => g.Name).OrderBy(n => n));
-                var shown = new GuestServiceUIData(Assert.Single(guests.Single(g => g.FrontGuestId == newAnn.Id).Services), guests[0]);
+                var storedAnn = guests.Single(g => g.FrontGuestId == newAnn.Id);
+                var shown = new GuestServiceUIData(Assert.Single(storedAnn.Services), storedAnn);
                 Assert.Equal(("Billiards", TimerState.Stopped), (shown.ServiceName, shown.State));
             }
         }
