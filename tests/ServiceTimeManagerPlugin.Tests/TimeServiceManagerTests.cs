@@ -93,6 +93,11 @@ namespace ServiceTimeManagerPlugin.Tests
             Assert.NotNull(Assert.Single(stopped.Periods).End);
             foreach (var action in new[] { PeriodActionType.Start, PeriodActionType.Pause, PeriodActionType.Stop })
                 Refused(action, guestId, serviceId, Errors.ServiceAlreadyStopped);
+
+            var (pausedGuestId, pausedServiceId) = AddGuestWithService(Guid.NewGuid());
+            Act(PeriodActionType.Start, pausedGuestId, pausedServiceId);
+            var pausedAt = Act(PeriodActionType.Pause, pausedGuestId, pausedServiceId).Periods.Single().End;
+            Assert.Equal(pausedAt, Act(PeriodActionType.Stop, pausedGuestId, pausedServiceId).Periods.Single().End);
         }
 
         [Fact]

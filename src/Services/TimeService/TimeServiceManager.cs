@@ -57,6 +57,11 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services.TimeService
             {
                 // The guest is matched on its front guest id within the given front order.
                 Guest guest = dataContext.Guests.Include(nameof(Guest.Order)).FirstOrDefault(g => g.FrontGuestId == guestData.GuestId && g.Order.FrontOrderId == guestData.OrderId);
+                if (guest == null)
+                {
+                    throw new ArgumentException(Errors.GuestNotFound, nameof(guestData.GuestId));
+                }
+
                 guest.Name = guestData.Name;
                 guest.AdditionalData = guestData.AdditionalData;
                 // The front guest id is replaced only when UpdatedGuestId has a value. Null keeps
@@ -78,6 +83,11 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services.TimeService
                 // same context as the guest being removed.
                 Guest guest = dataContext.Guests.Include(nameof(Guest.Order)).Include(nameof(Guest.Services) + "." + nameof(Service.Periods))
                     .FirstOrDefault(g => g.FrontGuestId == guestData.GuestId && g.Order.FrontOrderId == guestData.OrderId);
+                if (guest == null)
+                {
+                    throw new ArgumentException(Errors.GuestNotFound, nameof(guestData.GuestId));
+                }
+
                 dataContext.Guests.Remove(guest);
 
                 dataContext.SaveChanges();

@@ -31,13 +31,13 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.UI.GuestInfoWindow
 
                 return;
             }
-            // When IsNew is false, OK only closes the window.
+            // When IsNew is false, OK only closes the window, with DialogResult true.
             if (IsNew)
             {
                 guestService.AddGuest(tb_Name.Text, tb_AdditionalData.Text);
             }
             
-            Close();
+            DialogResult = true;
         }
     }
 }

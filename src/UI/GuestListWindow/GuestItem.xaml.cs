@@ -99,9 +99,9 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.UI.GuestListWindow
             window.IsNew = false;
             window.Activate();
             window.Topmost = true;
-            window.ShowDialog();
-            // Name and data are read from the dialog's text boxes after it closes, whichever way
-            // it was closed.
+            // Name and data are read from the dialog's text boxes only when it was closed with OK.
+            if (window.ShowDialog() != true)
+                return;
             GuestService.UpdateGuest(GuestData.GuestId, window.tb_Name.Text, window.tb_AdditionalData.Text);
             OnGuestUpdate?.Invoke();
         }

@@ -13,8 +13,9 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services.PeriodManager.Action
         public override DAL.Entities.Service Execute()
         {
             base.Execute();
-            // Closes only the last period, so earlier periods keep their recorded end times.
-            LastPeriod.End = DateTime.UtcNow;
+            // Closes only the last period, and only when it is still open, so a pause keeps its
+            // recorded end time.
+            LastPeriod.End = LastPeriod.End ?? DateTime.UtcNow;
             Service.IsStopped = true;
             DbContext.SaveChanges();
             return Service;
