@@ -18,7 +18,7 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.DAL
 		/// <summary>
 		/// Lock timeout is 300000 ms, five minutes; maximum database size is 2048 MB.
 		/// </summary>
-		private const string ConnRtingFormat = "Persist Security Info = False; Data Source = {0}; File Mode = 'Read Write'; Max Database Size = 2048; SSCE:Default Lock Timeout=300000; Flush interval = 1";
+		private const string ConnectionStringFormat = "Persist Security Info = False; Data Source = {0}; File Mode = 'Read Write'; Max Database Size = 2048; SSCE:Default Lock Timeout=300000; Flush interval = 1";
 
 		public DbSet<Entities.Order> Orders { get; set; }
 		public DbSet<Entities.Service> Services { get; set; }
@@ -34,7 +34,7 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.DAL
 
 		private static string _storageFolderPath;
 
-		private static string ConnectionString => string.Format(ConnRtingFormat, DatabaseFileFullPath);
+		private static string ConnectionString => string.Format(ConnectionStringFormat, DatabaseFileFullPath);
 
 		private static string DatabaseFileFullPath => Path.Combine(StorageFolderPath, DbFileName);
 

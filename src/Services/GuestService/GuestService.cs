@@ -182,7 +182,7 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services.GuestService
 
                     foreach (var service in stoppedServices)
                     {
-                        AddSericeToOrder(guestToFront.Id, service.FrontServiceId, RecalculateServiceCount(service.Periods));
+                        AddServiceToOrder(guestToFront.Id, service.FrontServiceId, RecalculateServiceCount(service.Periods));
                     }
                 }
             }
@@ -239,7 +239,7 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services.GuestService
             if (result.IsSuccess && action == PeriodActionType.Stop)
             {
                 var decimalsCount = RecalculateServiceCount(result.Response.Periods);
-                AddSericeToOrder(result.Response.FrontGuestId, result.Response.FrontProductId, decimalsCount);
+                AddServiceToOrder(result.Response.FrontGuestId, result.Response.FrontProductId, decimalsCount);
             }
 
             return result.IsSuccess;
@@ -279,7 +279,7 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services.GuestService
             return Math.Max(quantity, 1);
         }
 
-        private void AddSericeToOrder(Guid guestId, Guid productId, decimal amount)
+        private void AddServiceToOrder(Guid guestId, Guid productId, decimal amount)
         {
             var operationService = _orderButton.CurrentOperationService;
             // The guest is null if it is not on the order; the item is still added with that
