@@ -20,9 +20,9 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Extensions
 				Add(DIContainer.Instance);
 			// Each terminal culture change reapplies both cultures to the current thread and as
 			// defaults for new threads.
-			subscriptions.Add(notificationService.CurrentCultureChanged.Subscribe((xc) =>
+			subscriptions.Add(notificationService.CurrentCultureChanged.Subscribe((cultures) =>
 			{
-				ReinitializeCultureSubscribe(xc.Item1, xc.Item2);
+				ReinitializeCultureSubscribe(cultures.Item1, cultures.Item2);
 			}));
 			var services = DIContainer.Instance.ServiceHost.Services;
 		}

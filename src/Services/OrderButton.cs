@@ -51,13 +51,13 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services
             PluginContext.Log.FinishMethod();
         }
 
-        private void OnOrderChanged(EntityChangedEventArgs<IOrder> observer)
+        private void OnOrderChanged(EntityChangedEventArgs<IOrder> args)
         {
             // Only the order currently open takes the newer snapshot. With no order open,
             // CurrentOrder is null and the notification is ignored.
-            if (CurrentOrder?.Id == observer.Entity.Id)
+            if (CurrentOrder?.Id == args.Entity.Id)
             {
-                CurrentOrder = observer.Entity;
+                CurrentOrder = args.Entity;
             }
         }
 

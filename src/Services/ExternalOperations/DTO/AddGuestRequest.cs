@@ -10,15 +10,13 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services.ExternalOperations.D
             System.Guid guestId, 
             int orderNumber, 
             string name,
-            string AdditionalData)
+            string additionalData)
         {
             this.OrderId = orderId;
             this.GuestId = guestId;
             this.OrderNumber = orderNumber;
             this.Name = name;
-            // The parameter shares the property's name, so "this." is what makes this line set the
-            // property; without it the parameter would be assigned to itself.
-            this.AdditionalData = AdditionalData;
+            this.AdditionalData = additionalData;
         }
 
         public System.Guid OrderId { get; set; }
