@@ -24,7 +24,6 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Extensions
 			{
 				ReinitializeCultureSubscribe(cultures.Item1, cultures.Item2);
 			}));
-			var services = DIContainer.Instance.ServiceHost.Services;
 		}
 
 		private static void ReinitializeCultureSubscribe(CultureInfo culture = null, CultureInfo uiCulture = null)

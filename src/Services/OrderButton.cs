@@ -4,6 +4,7 @@ using Resto.Front.Api.UI;
 using Resto.Front.Api.Data.Common;
 using Resto.Front.Api.Data.Orders;
 using Resto.Front.Api.ServiceTimeManagerPlugin.Extensions;
+using Resto.Front.Api.ServiceTimeManagerPlugin.Services.ExternalOperations.ExternalOperationRequestor;
 using Resto.Front.Api.ServiceTimeManagerPlugin.UI;
 using Resto.Front.Api.ServiceTimeManagerPlugin.UI.GuestListWindow;
 using Resto.Front.Api.V9Preview4;
@@ -29,7 +30,7 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services
 
         private readonly CompositeDisposable _subscriptions = new CompositeDisposable();
 
-        public OrderButton(Resto.Front.Api.ServiceTimeManagerPlugin.Services.ExternalOperations.ExternalOperationRequestor.IOperationRequestor operationRequestor)
+        public OrderButton(IOperationRequestor operationRequestor)
         {
             // Both registrations go into _subscriptions, so Dispose removes the button and the
             // order subscription together.

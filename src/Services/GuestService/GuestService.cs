@@ -238,8 +238,7 @@ namespace Resto.Front.Api.ServiceTimeManagerPlugin.Services.GuestService
             // quantity.
             if (result.IsSuccess && action == PeriodActionType.Stop)
             {
-                var decimalsCount = RecalculateServiceCount(result.Response.Periods);
-                AddServiceToOrder(result.Response.FrontGuestId, result.Response.FrontProductId, decimalsCount);
+                AddServiceToOrder(result.Response.FrontGuestId, result.Response.FrontProductId, RecalculateServiceCount(result.Response.Periods));
             }
 
             return result.IsSuccess;
