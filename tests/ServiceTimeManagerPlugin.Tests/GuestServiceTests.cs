@@ -31,7 +31,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J2_OrderChangesKeepTheOpenOrderCurrent()
+        public void OrderChangesKeepTheOpenOrderCurrent()
         {
             var button = (OrderButton)_fixture.Get<IOrderButton>();
             var order = _host.CreateOrder();
@@ -45,7 +45,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J3_OpeningTheListAddsMissingStoredGuestsBackAndBillsTheirStoppedServices()
+        public void OpeningTheListAddsMissingStoredGuestsBackAndBillsTheirStoppedServices()
         {
             var (service, order) = Open();
             using (service)
@@ -71,7 +71,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J4_AddGuestAddsThePosGuestAndTheStoredGuestToOneStoredOrder()
+        public void AddGuestAddsThePosGuestAndTheStoredGuestToOneStoredOrder()
         {
             var (service, order) = Open();
             using (service)
@@ -87,7 +87,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J5_EditRenamesThePosGuestOnlyWhenTheStoreAcceptedIt()
+        public void EditRenamesThePosGuestOnlyWhenTheStoreAcceptedIt()
         {
             var (service, order) = Open();
             using (service)
@@ -104,7 +104,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J6_RemoveDeletesTheGuestsItemsTheStoredGuestAndThePosGuest()
+        public void RemoveDeletesTheGuestsItemsTheStoredGuestAndThePosGuest()
         {
             var (service, order) = Open();
             using (service)
@@ -128,7 +128,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J7_AddServiceStoresTheProductForThatGuest()
+        public void AddServiceStoresTheProductForThatGuest()
         {
             var (service, order) = Open();
             using (service)
@@ -145,7 +145,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J8_DeleteRemovesAServiceNeverStarted()
+        public void DeleteRemovesAServiceNeverStarted()
         {
             var (service, order) = Open();
             using (service)
@@ -158,7 +158,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J9_StartPauseAndStartAgainAreStoredAndARefusalAnswersFalse()
+        public void StartPauseAndStartAgainAreStoredAndARefusalAnswersFalse()
         {
             var (service, order) = Open();
             using (service)
@@ -180,7 +180,7 @@ namespace ServiceTimeManagerPlugin.Tests
         [InlineData(68, 3)]
         [InlineData(64, 2)]
         [InlineData(1, 1)]
-        public void J10_StopBillsWholeDurationsPlusOneWhenTheRestIsLongerThanTheGap(int minutesUsed, int quantity)
+        public void StopBillsWholeDurationsPlusOneWhenTheRestIsLongerThanTheGap(int minutesUsed, int quantity)
         {
             var (service, order) = Open();
             using (service)
@@ -198,7 +198,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J11_StopAllStopsAndBillsEveryServiceAndTellsWhetherAllStopped()
+        public void StopAllStopsAndBillsEveryServiceAndTellsWhetherAllStopped()
         {
             var (service, order) = Open();
             using (service)
@@ -216,7 +216,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J12_PaymentIsRefusedWhileAServiceRunsOrAStoredGuestIsMissingAndAllowedOtherwise()
+        public void PaymentIsRefusedWhileAServiceRunsOrAStoredGuestIsMissingAndAllowedOtherwise()
         {
             var (service, order) = Open();
             using (service)
@@ -235,7 +235,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J13_RequestsRunOnTheMainTerminalAndAFailureIsLoggedAndAnsweredUnsuccessful()
+        public void RequestsRunOnTheMainTerminalAndAFailureIsLoggedAndAnsweredUnsuccessful()
         {
             var requestor = _fixture.Get<IOperationRequestor>();
             var orderId = Guid.NewGuid();

@@ -13,7 +13,7 @@ namespace ServiceTimeManagerPlugin.Tests
     public class PluginTests
     {
         [Fact]
-        public void J1_PluginAddsButtonAndOperationsOnMainTerminalAndRemovesThemOnDispose() => Isolated.Run(StartAndStopOnMainTerminal);
+        public void PluginAddsButtonAndOperationsOnMainTerminalAndRemovesThemOnDispose() => Isolated.Run(StartAndStopOnMainTerminal);
 
         private static void StartAndStopOnMainTerminal()
         {
@@ -34,7 +34,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J12_PaymentIsRefusedWhenNoTerminalAnswersForTheStoredState() => Isolated.Run(PayOnTerminalWithoutMain);
+        public void PaymentIsRefusedWhenNoTerminalAnswersForTheStoredState() => Isolated.Run(PayOnTerminalWithoutMain);
 
         private static void PayOnTerminalWithoutMain()
         {
@@ -51,7 +51,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J7_AvailableServicesAreTheProductsOfTheConfiguredGroup() => Isolated.Run(ListAvailableServices);
+        public void AvailableServicesAreTheProductsOfTheConfiguredGroup() => Isolated.Run(ListAvailableServices);
 
         private static void ListAvailableServices()
         {

@@ -25,7 +25,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J14_FirstContextCreatesAndMigratesTheDatabaseAndTheNextOneOpensIt() => Isolated.Run(CreateDatabase);
+        public void FirstContextCreatesAndMigratesTheDatabaseAndTheNextOneOpensIt() => Isolated.Run(CreateDatabase);
 
         private static void CreateDatabase()
         {
@@ -60,7 +60,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J9_StartPauseAndStartAgainOpenAndCloseUtcPeriodsWithinTheirRules()
+        public void StartPauseAndStartAgainOpenAndCloseUtcPeriodsWithinTheirRules()
         {
             var (guestId, serviceId) = AddGuestWithService(Guid.NewGuid());
             Refused(PeriodActionType.Pause, guestId, serviceId, Errors.ServiceNotStarted);
@@ -82,7 +82,7 @@ namespace ServiceTimeManagerPlugin.Tests
         }
 
         [Fact]
-        public void J10_StopClosesTheLastPeriodAndRefusesEveryLaterAction()
+        public void StopClosesTheLastPeriodAndRefusesEveryLaterAction()
         {
             var (guestId, serviceId) = AddGuestWithService(Guid.NewGuid());
             Refused(PeriodActionType.Stop, guestId, serviceId, Errors.PeriodNotStarted);
